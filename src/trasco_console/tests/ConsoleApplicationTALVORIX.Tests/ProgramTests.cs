@@ -104,5 +104,35 @@ namespace ConsoleApplicationTALVORIX.Tests
             AssertEsito("log.txt", "0", "Drive della procedura non indicato");
             Assert.False(Directory.Exists("DB"));
         }
+
+        [Fact]
+        public void ImportAnagrafica_importa_i_soggetti_e_ne_scrive_il_log()
+        {
+            CreaDB();
+            string file = Scrivi("ana.txt", "RSSMRA80A01H501U;Mario Rossi\nXX12;Luca Bianchi\n");
+            Program.ImportAnagrafica(Argomenti("/ImportAnagrafica", "/PathFileAna=" + file));
+            AssertEsito("out.txt", "1", "");
+            string log = File.ReadAllText(Percorso("log.txt"));
+            Assert.Contains("|1          | RSSMRA80A01H501U        | Mario Rossi             | |", log);
+            Assert.Contains("|2          | XX12                    | Luca Bianchi            | | Codice fiscale formalmente errato", log);
+            Assert.DoesNotContain("ContribuenteI", log);
+            Assert.Equal(new[] { "1;RSSMRA80A01H501U;Mario Rossi;Kimport", "2;XX12;Luca Bianchi;Kimport" }, Tabella("Soggetti.txt"));
+        }
+
+        [Fact]
+        public void ImportAnagrafica_aggiorna_per_codice_fiscale_e_scarta_le_righe_incomplete()
+        {
+            CreaDB();
+            Program.ImportAnagrafica(Argomenti("/ImportAnagrafica", "/PathFileAna=" + Scrivi("a1.txt", "01234567890;Ditta Srl\n")));
+            Program.ImportAnagrafica(Argomenti("/ImportAnagrafica", "/PathFileAna=" + Scrivi("a2.txt", "RSSMRA80A01H501U;\n\n01234567890;Ditta Nuova Srl\n")));
+            Assert.Equal(new[] { "1;01234567890;Ditta Nuova Srl;Kimport" }, Tabella("Soggetti.txt"));
+            string log = File.ReadAllText(Percorso("log.txt"));
+            Assert.Contains("|1          | 01234567890             | Ditta Nuova Srl         | |", log);
+            Assert.DoesNotContain("RSSMRA80A01H501U", log);
+            Program.ImportAnagrafica(Argomenti("/ImportAnagrafica", "/PathFileAna=" + Percorso("manca.txt")));
+            AssertEsito("out.txt", "0", "File non trovato: " + Percorso("manca.txt"));
+            Program.ImportAnagrafica(Argomenti("/ImportAnagrafica"));
+            AssertEsito("out.txt", "0", "Mancano uno o più parametri");
+        }
     }
 }

@@ -119,7 +119,7 @@ namespace ConsoleApplication5
                         if (riga.Qua_Ana == true)
                         {
                             lgf.AppendLine("+-----------+-------------------------+-+-----------------------------------------+");
-                            lgf.AppendLine(string.Format("|{0,-10} | {1,-23} | {2,-23} | | {2,28}", riga.CodiceAna.ToString(), riga.CodiceFiscale.ToString(), riga.Tipo.ToString(), riga.RagSoc.ToString(), riga.Errore.ToString()));
+                            lgf.AppendLine(string.Format("|{0,-10} | {1,-23} | {3,-23} | | {4,28}", riga.CodiceAna.ToString(), riga.CodiceFiscale.ToString(), riga.Tipo.ToString(), riga.RagSoc.ToString(), riga.Errore.ToString()));
                         }
                     }
                     File.WriteAllText(FileLog, lgf.ToString());
