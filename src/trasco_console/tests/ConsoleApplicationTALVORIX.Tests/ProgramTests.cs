@@ -49,6 +49,26 @@ namespace ConsoleApplicationTALVORIX.Tests
             Program.CreaDB(Argomenti("/CreaDatabase"));
         }
 
+        // Le righe del file dalla seconda in poi, senza spazi ripetuti, unite da '|'.
+        string Righe(string nome)
+        {
+            return string.Join("|", File.ReadAllLines(Percorso(nome)).Skip(1).Select(r => Regex.Replace(r.Trim(), " +", " ")));
+        }
+
+        // Scrive i file fab, posfab, ter e poster (null: il file manca) e li importa.
+        void ImportaImmobili(params string[] testi)
+        {
+            string[] nomi = { "IMM_fab", "IMM_posfab", "IMM_ter", "IMM_poster" };
+            for (int i = 0; i < nomi.Length; i++)
+            {
+                if (testi[i] == null)
+                    File.Delete(Percorso(nomi[i]));
+                else
+                    Scrivi(nomi[i], testi[i]);
+            }
+            Program.ImportImmobili(Argomenti("/ImportImmobili", "/NomeFileImmobili=" + Percorso("IMM_")));
+        }
+
         void AssertEsito(string nome, string esito, string testo)
         {
             Assert.Equal(esito, File.ReadAllLines(Percorso(nome))[0]);
@@ -133,6 +153,42 @@ namespace ConsoleApplicationTALVORIX.Tests
             AssertEsito("out.txt", "0", "File non trovato: " + Percorso("manca.txt"));
             Program.ImportAnagrafica(Argomenti("/ImportAnagrafica"));
             AssertEsito("out.txt", "0", "Mancano uno o più parametri");
+        }
+
+        [Fact]
+        public void ImportImmobili_inserisce_immobili_soggetti_e_possessi()
+        {
+            CreaDB();
+            ImportaImmobili("1;10;100;1;500.50\n2;10;101;;320\n", "1;RSSMRA80A01H501U;Mario Rossi;50\n1;VRDGPP70B02F205X;Giuseppe Verdi;50\n2;VRDGPP70B02F205X;Giuseppe Verdi;100\n", "1;5;200;;80.25\n", "1;RSSMRA80A01H501U;Mario Rossi;100\n");
+            AssertEsito("out.txt", "1", "");
+            Assert.Equal("|Fabbricato n° 1 Importato: True Cod.immobile: 1|- Immobile inserito"
+                + "|Proprietario Mario Rossi RSSMRA80A01H501U|- Soggetto inserito in anagrafica con codice 1|- Possesso inserito con quota 50"
+                + "|Proprietario Giuseppe Verdi VRDGPP70B02F205X|- Soggetto inserito in anagrafica con codice 2|- Possesso inserito con quota 50"
+                + "||Fabbricato n° 2 Importato: True Cod.immobile: 2|- Immobile inserito|Proprietario Giuseppe Verdi VRDGPP70B02F205X|- Possesso inserito con quota 100"
+                + "||Terreno n° 1 Importato: True Cod.immobile: 3|- Immobile inserito|Proprietario Mario Rossi RSSMRA80A01H501U|- Possesso inserito con quota 100", Righe("log.txt"));
+            Assert.Equal(new[] { "1;F;10;100;1;500.50;Kimport", "2;F;10;101;;320;Kimport", "3;T;5;200;;80.25;Kimport" }, Tabella("Immobili.txt"));
+            Assert.Equal(new[] { "1;1;50;Kimport", "1;2;50;Kimport", "2;2;100;Kimport", "3;1;100;Kimport" }, Tabella("Possessi.txt"));
+            Assert.Equal(2, Tabella("Soggetti.txt").Length);
+        }
+
+        [Fact]
+        public void ImportImmobili_riporta_le_variazioni_e_rifiuta_i_file_errati()
+        {
+            CreaDB();
+            ImportaImmobili("1;10;100;1;500\n2;10;101;;320\n", "1;RSSMRA80A01H501U;Mario Rossi;100\n", "", "");
+            ImportaImmobili("1;10;100;1;510.5\n2;10;101;;320\n", "1;RSSMRA80A01H501U;Mario Rossi;50\n", "", "");
+            Assert.Equal("|Fabbricato n° 1 Importato: True Cod.immobile: 1|- Rendita variata da 500 a 510.5|Proprietario Mario Rossi RSSMRA80A01H501U|- Quota variata da 100 a 50"
+                + "||Fabbricato n° 2 Importato: False Cod.immobile: 2|- Nessuna variazione", Righe("log.txt"));
+            Assert.Equal(new[] { "1;F;10;100;1;510.5;Kimport", "2;F;10;101;;320;Kimport" }, Tabella("Immobili.txt"));
+            Assert.Equal(new[] { "1;1;50;Kimport" }, Tabella("Possessi.txt"));
+
+            ImportaImmobili("X;10;100;1;5\n2;10;;;abc\n2;1;2;;1\n1;2\n", "9;RSSMRA80A01H501U;Mario Rossi;x\n;;;1\n", "", null);
+            Assert.Equal("0", File.ReadAllLines(Percorso("out.txt"))[0]);
+            Assert.EndsWith("|Fabbricati|| 1| Numero immobile non valido|| 2| Foglio o particella mancante|| 2| Rendita non numerica|| 3| Numero immobile ripetuto|| 4| Numero di campi errato"
+                + "|Proprietari Fabbricati|| 1| Immobile 9 non presente nel file degli immobili|| 1| Quota non numerica|| 2| Numero immobile non valido|| 2| Codice fiscale o denominazione mancante"
+                + "|Proprietari Terreni|| 0| File non trovato: " + Percorso("IMM_poster"), Righe("out.txt"));
+            Assert.Equal(new[] { "1;F;10;100;1;510.5;Kimport", "2;F;10;101;;320;Kimport" }, Tabella("Immobili.txt"));
+            Assert.Equal(new[] { "1;1;50;Kimport" }, Tabella("Possessi.txt"));
         }
     }
 }
