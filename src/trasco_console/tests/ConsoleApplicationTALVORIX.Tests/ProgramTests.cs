@@ -190,5 +190,50 @@ namespace ConsoleApplicationTALVORIX.Tests
             Assert.Equal(new[] { "1;F;10;100;1;510.5;Kimport", "2;F;10;101;;320;Kimport" }, Tabella("Immobili.txt"));
             Assert.Equal(new[] { "1;1;50;Kimport" }, Tabella("Possessi.txt"));
         }
+
+        [Fact]
+        public void ImportTelematico_importa_le_dichiarazioni_dei_record_B()
+        {
+            CreaDB();
+            string file = Scrivi("DATI.TXT", "A TESTA\nBRSSMRA80A01H501UMario Rossi\nC ALTRO\nBGLLPLA75D04A944YPaola Gialli\nZ\n");
+            Program.ImportTelematico(Argomenti("/ImportTelematico", "/NomeFileTelematico=" + file, "/TipoFileTelematico=327"));
+            AssertEsito("out.txt", "1", "");
+            Assert.EndsWith("LOG ESITO TRASCO TELEMATICO|*-----------------------------*|Record 2: RSSMRA80A01H501U Mario Rossi importato, soggetto 1"
+                + "|Record 4: GLLPLA75D04A944Y Paola Gialli importato, soggetto 2", Righe("log.txt"));
+            Assert.Equal(new[] { "327;1;DATI.TXT;", "327;2;DATI.TXT;" }, Tabella("Dichiarazioni.txt"));
+        }
+
+        [Fact]
+        public void ImportDaPathTelematico_importa_ogni_file_della_cartella()
+        {
+            CreaDB();
+            File.WriteAllText(Path.Combine(CartellaDB, "Soggetti.txt"), "1;RSSMRA80A01H501U;Mario Rossi;Kimport\n");
+            Directory.CreateDirectory(Percorso("tel"));
+            Scrivi("tel/F1.TXT", "A\nBRSSMRA80A01H501UMario Rossi\nZ\n");
+            Scrivi("tel/F2.TXT", "A\nBGLLPLA75D04A944YPaola Gialli\nBRSSMRA80A01H501UMario Rossi\nZ\n");
+            Program.ImportDaPathTelematico(Argomenti("/ImportDaPathTelematico", "/NomeFileTelematico=" + Percorso("tel") + Path.DirectorySeparatorChar, "/TipoFileTelematico=327"));
+            AssertEsito("tel/F1.TXT_out.log", "1", "");
+            AssertEsito("tel/F2.TXT_out.log", "1", "");
+            Assert.EndsWith("|Record 2: RSSMRA80A01H501U Mario Rossi importato, soggetto 1", Righe("tel/F1.TXT.log"));
+            Assert.EndsWith("|Record 2: GLLPLA75D04A944Y Paola Gialli importato, soggetto 2|Record 3: RSSMRA80A01H501U Mario Rossi importato, soggetto 1", Righe("tel/F2.TXT.log"));
+            Assert.Equal(3, Tabella("Dichiarazioni.txt").Length);
+        }
+
+        [Fact]
+        public void ImportTelematico_rifiuta_i_file_senza_testa_o_coda()
+        {
+            CreaDB();
+            string file = Scrivi("NOZ.TXT", "A\nBRSSMRA80A01H501UMario Rossi\n");
+            Program.ImportTelematico(Argomenti("/ImportTelematico", "/NomeFileTelematico=" + file, "/TipoFileTelematico=327"));
+            AssertEsito("out.txt", "0", "/TipoFileTelematico=327");
+            AssertEsito("out.txt", "0", "Record 2: manca il record di coda Z");
+            file = Scrivi("NOA.TXT", "BRSSMRA80A01H501UMario Rossi\nB   \nZ\n");
+            Program.ImportTelematico(Argomenti("/ImportTelematico", "/NomeFileTelematico=" + file, "/TipoFileTelematico=327"));
+            Assert.EndsWith("|Record 1: manca il record di testa A|Record 2: codice fiscale mancante", Righe("out.txt"));
+            Assert.Empty(Tabella("Soggetti.txt"));
+            Assert.Empty(Tabella("Dichiarazioni.txt"));
+            Program.ImportTelematico(Argomenti("/ImportTelematico", "/NomeFileTelematico=" + file));
+            AssertEsito("out.txt", "0", "mancano dei parametri");
+        }
     }
 }
