@@ -211,7 +211,7 @@ namespace ConsoleApplicationTALVORIX.Tests
             Directory.CreateDirectory(Percorso("tel"));
             Scrivi("tel/F1.TXT", "A\nBRSSMRA80A01H501UMario Rossi\nZ\n");
             Scrivi("tel/F2.TXT", "A\nBGLLPLA75D04A944YPaola Gialli\nBRSSMRA80A01H501UMario Rossi\nZ\n");
-            Program.ImportDaPathTelematico(Argomenti("/ImportDaPathTelematico", "/NomeFileTelematico=" + Percorso("tel") + Path.DirectorySeparatorChar, "/TipoFileTelematico=327"));
+            Program.ImportDaPathTelematico(Argomenti("/ImportDaPathTelematico", "/NomeFileTelematico=" + Percorso("tel"), "/TipoFileTelematico=327"));
             AssertEsito("tel/F1.TXT_out.log", "1", "");
             AssertEsito("tel/F2.TXT_out.log", "1", "");
             Assert.EndsWith("|Record 2: RSSMRA80A01H501U Mario Rossi importato, soggetto 1", Righe("tel/F1.TXT.log"));

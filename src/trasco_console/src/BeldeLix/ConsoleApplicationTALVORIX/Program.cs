@@ -442,11 +442,11 @@ namespace ConsoleApplication5
                 FileInfo[] filesFind = dir.GetFiles();
                 foreach (var file in filesFind)
                 {
-                    Console.WriteLine("Name: " + FileNameTelematico + file.Name + "  ");
+                    Console.WriteLine("Name: " + file.FullName + "  ");
 
-                    var Result = _DriveProcedure.ImportTelematico(TipoFile, FileNameTelematico+file.Name, "");
-                    FileLog= FileNameTelematico+file.Name+".log";
-                    FileOut = FileNameTelematico + file.Name + "_out.log";
+                    var Result = _DriveProcedure.ImportTelematico(TipoFile, file.FullName, "");
+                    FileLog= file.FullName+".log";
+                    FileOut = file.FullName + "_out.log";
 
                     if (Result.Esito == true)
                     {
