@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using ConsoleApplication5;
 using Xunit;
 
-namespace ConsoleApplicationTALVORIX.Tests
+namespace ConsoleApplication5.Tests
 {
     // Program tiene un solo SDImport statico: i test stanno in una sola classe, che xunit esegue in sequenza.
     public class ProgramTests : IDisposable
