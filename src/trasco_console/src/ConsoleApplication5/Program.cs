@@ -316,9 +316,8 @@ namespace ConsoleApplication5
             string FileOut = "";
             string FileLog = "";
             string DriveProcedure = "";
-            foreach (var items in Param)
+            foreach (var item in Param)
             {
-                var item = items;
                 if (item.Contains("/NomeFileTelematico"))
                 {
                     FileNameTelematico = item.Split(delimiterChars)[1];
@@ -368,8 +367,7 @@ namespace ConsoleApplication5
 
                     foreach (var item in Result.LogEsito)
                     {
-                        var IStr = item;
-                        lgf.AppendLine(IStr);
+                        lgf.AppendLine(item);
                     }
                     File.WriteAllText(FileLog, lgf.ToString());
                 }
@@ -379,13 +377,11 @@ namespace ConsoleApplication5
                     lg.AppendLine("0");
                     foreach (var item in Param)
                     {
-                        var cParam = item;
-                        lg.AppendLine(cParam);
+                        lg.AppendLine(item);
                     }
                     foreach (var item in Result.LogEsito)
                     {
-                        var cParam = item;
-                        lg.AppendLine(cParam);
+                        lg.AppendLine(item);
                     }
                     File.WriteAllText(FileOut, lg.ToString());
                 }
@@ -401,9 +397,8 @@ namespace ConsoleApplication5
             string FileOut = "";
             string FileLog = "";
             string DriveProcedure = "";
-            foreach (var items in Param)
+            foreach (var item in Param)
             {
-                var item = items;
                 if (item.Contains("/NomeFileTelematico"))
                 {
                     FileNameTelematico = item.Split(delimiterChars)[1];
@@ -462,8 +457,7 @@ namespace ConsoleApplication5
 
                         foreach (var item in Result.LogEsito)
                         {
-                            var IStr = item;
-                            lgf.AppendLine(IStr);
+                            lgf.AppendLine(item);
                         }
                         File.WriteAllText(FileLog, lgf.ToString());
                     }
@@ -473,13 +467,11 @@ namespace ConsoleApplication5
                         lg.AppendLine("0");
                         foreach (var item in Param)
                         {
-                            var cParam = item;
-                            lg.AppendLine(cParam);
+                            lg.AppendLine(item);
                         }
                         foreach (var item in Result.LogEsito)
                         {
-                            var cParam = item;
-                            lg.AppendLine(cParam);
+                            lg.AppendLine(item);
                         }
                         File.WriteAllText(FileOut, lg.ToString());
                     }
@@ -525,8 +517,7 @@ namespace ConsoleApplication5
                     lg.AppendLine("0");
                     foreach (var item in Result.LogEsito)
                     {
-                        var cParam = item;
-                        lg.AppendLine(cParam);
+                        lg.AppendLine(item);
                     }
                     File.WriteAllText(FileLog, lg.ToString());
                 }
@@ -536,8 +527,7 @@ namespace ConsoleApplication5
                     lg.AppendLine("1");
                     foreach (var item in Result.LogEsito)
                     {
-                        var cParam = item;
-                        lg.AppendLine(cParam);
+                        lg.AppendLine(item);
                     }
                     File.WriteAllText(FileLog, lg.ToString());
                 }
@@ -571,8 +561,7 @@ namespace ConsoleApplication5
                 lg.AppendLine("0");
                 foreach (var item in Result.LogEsito)
                 {
-                    var cParam = item;
-                    lg.AppendLine(cParam);
+                    lg.AppendLine(item);
                 }
                 File.WriteAllText(FileLog, lg.ToString());
             }
@@ -582,8 +571,7 @@ namespace ConsoleApplication5
                 lg.AppendLine("1");
                 foreach (var item in Result.LogEsito)
                 {
-                    var cParam = item;
-                    lg.AppendLine(cParam);
+                    lg.AppendLine(item);
                 }
                 File.WriteAllText(FileLog, lg.ToString());
             }
