@@ -119,7 +119,7 @@ namespace ConsoleApplication5
                         if (riga.Qua_Ana == true)
                         {
                             lgf.AppendLine("+-----------+-------------------------+-+-----------------------------------------+");
-                            lgf.AppendLine(string.Format("|{0,-10} | {1,-23} | {3,-23} | | {4,28}", riga.CodiceAna.ToString(), riga.CodiceFiscale.ToString(), riga.Tipo.ToString(), riga.RagSoc.ToString(), riga.Errore.ToString()));
+                            lgf.AppendLine(string.Format("|{0,-10} | {1,-23} | {3,-23} | | {4,28}", riga.CodiceAna, riga.CodiceFiscale, riga.Tipo, riga.RagSoc, riga.Errore));
                         }
                     }
                     File.WriteAllText(FileLog, lgf.ToString());
@@ -186,13 +186,13 @@ namespace ConsoleApplication5
                 FileImportImmobili fileConst = new FileImportImmobili();
                 FileImportImmobili.InfoFile fileFab = new FileImportImmobili.InfoFile()
                 {
-                    FileName = FileNameImmobili + fab.ToString()
+                    FileName = FileNameImmobili + fab
                 };
                 fileConst.FileNameFab = fileFab;
 
                 FileImportImmobili.InfoFile PosfileFab = new FileImportImmobili.InfoFile()
                 {
-                    FileName = FileNameImmobili + posfab .ToString()
+                    FileName = FileNameImmobili + posfab
                 };
                 fileConst.FileNamePosFab = PosfileFab;
 
@@ -210,7 +210,7 @@ namespace ConsoleApplication5
 
                 RisultatoOperazioneImportImm riimm;
 
-                riimm = _DriveProcedure.ImportImmobili("Kimport", false, fileConst, (List<string>)null);
+                riimm = _DriveProcedure.ImportImmobili("Kimport", false, fileConst, null);
 
                 if (riimm.Esito == true)
                 {
@@ -486,7 +486,7 @@ namespace ConsoleApplication5
         }
         public static string DriveEspando()
         {
-            return _DriveProcedure.RetDriveITSProcedure().ElencoDrive[0].ToString();
+            return _DriveProcedure.RetDriveITSProcedure().ElencoDrive[0];
         }
 
         public static void CancellaDB(string[] Param)
@@ -582,7 +582,7 @@ namespace ConsoleApplication5
             {
                 if (args.Count() > 0)
                 {
-                    switch (args[0].ToString())
+                    switch (args[0])
                     {
                         case "/RetDriveITSProc":
                                     DEspando(args);
@@ -612,7 +612,7 @@ namespace ConsoleApplication5
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Errore : " + ex.Message.ToString());
+                Console.WriteLine("Errore : " + ex.Message);
             }
         }
     }
