@@ -285,9 +285,9 @@ namespace ConsoleApplication5
                     if (riimm.FileImport.FileNameTer.Errors != null)
                     {
                         lg.AppendLine("Terreni");
-                        foreach (var ider in riimm.FileImport.FileNameTer.Errors)
+                        foreach (var err in riimm.FileImport.FileNameTer.Errors)
                         {
-                            lg.AppendLine(ider);
+                            lg.AppendLine(err);
                         }
                     }
                     if (riimm.FileImport.FileNamePosTer.Errors != null)
